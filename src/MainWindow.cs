@@ -75,10 +75,6 @@ namespace ValreTor.WPF
             // Fills the grids from the files already on disk. The background download calls this
             // again once fresh files are saved.
             Playlist_Update();
-            // popup is non-null here only when Upgrade found a version mismatch.
-            if (popup != null)
-                popup.Click += popup_Click; //при нажатии на уведомление будет открываться адрес по ссылке //
-
             // Tab indices: 0 player, 1 radio, 2 menu, 3 playlist, 4 favourites.
             Tab.SelectedIndex = 1;
             // Tag "0" lets Timer_event move the track slider; "1" marks a drag in progress.
@@ -490,6 +486,7 @@ namespace ValreTor.WPF
                 // notLink is shared with the new-track popups, so a click opens whichever link was
                 // stored last.
                 notLink = XMLupg.DocumentElement.GetAttribute("url");
+                popup.Click += popup_Click; //при нажатии на уведомление будет открываться адрес по ссылке //
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     popup.Popup();
