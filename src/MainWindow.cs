@@ -50,6 +50,11 @@ namespace ValreTor.WPF
         private DispatcherTimer timer, timerR, timerO, timerA;
         private Random rand;
         public PopupNotifier popup;
+        /// <summary>
+        /// How many tracks BPlay_Click has skipped in a row because they could not be opened. It
+        /// falls back to 0 as the skips return.
+        /// </summary>
+        private int skipped;
         internal static ProcessArgDelegate ProcessArg;
 
         public MainWindow()
@@ -636,8 +641,8 @@ namespace ValreTor.WPF
 
         /// <summary>
         /// Rebuilds both grids from playlist.xml and favorite.xml. Entry n of favorite.xml supplies
-        /// the flag for entry n of playlist.xml, so the two must share order and favorite.xml must
-        /// have at least as many entries.
+        /// the flag for entry n of playlist.xml, so the two must share order. A track with no entry
+        /// is not a favourite.
         /// </summary>
         public void Playlist_Update()
         {
@@ -654,7 +659,16 @@ namespace ValreTor.WPF
             }
             XmlNodeList nodeP = XMLPlist.DocumentElement.ChildNodes;
             XmlDocument XMLFav = new XmlDocument();
-            XMLFav.Load("Data/favorite.xml");
+            try
+            {
+                // The file may be missing, or being saved by the download thread.
+                XMLFav.Load("Data/favorite.xml");
+            }
+            catch
+            {
+                XmlElement elements = XMLFav.CreateElement("favorite");
+                XMLFav.AppendChild(elements);
+            }
             XmlNodeList nodeF = XMLFav.DocumentElement.ChildNodes;
             // A collection bound to a grid may only change on the dispatcher thread, and this
             // method is also called from the download thread.
@@ -676,7 +690,7 @@ namespace ValreTor.WPF
                 {
                     // A favourite goes into both collections with "Favorite3.png"; others get
                     // "Favorite1.png".
-                    if (nodeF.Item(n).Attributes["fav"].Value == "true")
+                    if (nodeF.Item(n)?.Attributes["fav"].Value == "true")
                     {
                         favImg = "Images/Favorite3.png";
                         collection1.Add(new Item { id = Convert.ToInt32(nodeP.Item(n).Attributes["id"].Value), track = nodeP.Item(n).ChildNodes[0].Attributes["track"].Value, artist = nodeP.Item(n).ChildNodes[1].Attributes["artist"].Value, date = nodeP.Item(n).ChildNodes[0].Attributes["date"].Value, favorite = favImg, song = nodeP.Item(n).ChildNodes[0].Attributes["src"].Value, link = nodeP.Item(n).ChildNodes[1].Attributes["link"].Value, img = nodeP.Item(n).ChildNodes[1].Attributes["img"].Value, album = nodeP.Item(n).ChildNodes[1].Attributes["genre"].Value });
@@ -942,10 +956,13 @@ namespace ValreTor.WPF
                             LPlayerDur.Text = string.Format("{0:00}:{1:00}:{2:00}", Math.DivRem(tSecs, 3600, out int tmp), Math.DivRem(tmp, 60, out m), m);
                             Bass.BASS_ChannelSetAttribute(stream, BASSAttribute.BASS_ATTRIB_VOL, Convert.ToSingle(TVolume.Value));
                         }
-                        else
+                        else if (skipped + 1 < (listStat == "favorite" ? GFavorite.Items.Count : GPlaylist.Items.Count))
                         {
-                            // A track that cannot be opened is skipped by moving to the next one.
+                            // A track that cannot be opened is skipped by moving to the next one,
+                            // until every track of the active list has failed once in a row.
+                            skipped++;
                             BNext_Click(sender, e);
+                            skipped--;
                         }
                         break;
                 }
