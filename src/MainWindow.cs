@@ -488,8 +488,6 @@ namespace ValreTor.WPF
                 popup.Delay = 10000; // продолжительнсть жизни уведомления//
                 popup.ShowGrip = false; // показывать ли ползунок управления//
                 popup.ContentText = "Пожалуйста, скачайте новую версию приложения на сайте valretor.example";
-                // notLink is shared with the new-track popups, so a click opens whichever link was
-                // stored last.
                 notLink = XMLupg.DocumentElement.GetAttribute("url");
                 popup.Click += popup_Click; //при нажатии на уведомление будет открываться адрес по ссылке //
                 Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -592,7 +590,9 @@ namespace ValreTor.WPF
                         // With no local playlist, every track is announced.
                         if (ispKol == 0)
                         {
-                            popup = new PopupNotifier();
+                            // A popup and link of its own: the popup field and notLink belong to
+                            // Upgrade, which runs on the UI thread meanwhile.
+                            PopupNotifier popup = new PopupNotifier();
                             popup.Image = Properties.Resources.Logo; // картинка всплывающего окна//
                             popup.ImageSize = new Size(96, 96);
                             popup.TitleText = "www.valretor.example";
@@ -603,9 +603,9 @@ namespace ValreTor.WPF
                             // Each playlist item needs two child elements. The first carries
                             // track, date and src; the second carries artist, link, img and genre.
                             popup.ContentText = "Новый трек на valretor.example: " + nodesPn.Item(n).ChildNodes[0].Attributes["track"].Value;
-                            notLink = nodesPn.Item(n).ChildNodes[1].Attributes["link"].Value;
+                            string link = nodesPn.Item(n).ChildNodes[1].Attributes["link"].Value;
                             if (popup != null)
-                                popup.Click += popup_Click; //при нажатии на уведомление будет открываться адрес по ссылке//
+                                popup.Click += (sender, e) => OpenLink(link); //при нажатии на уведомление будет открываться адрес по ссылке//
                             // The popup is shown through the dispatcher because this method runs
                             // on a worker thread.
                             Application.Current.Dispatcher.Invoke(new Action(() =>
