@@ -383,12 +383,11 @@ namespace ValreTor.WPF
 
         /// <summary>
         /// Copies the selected row of the active grid into the current-track fields and updates the
-        /// player tab. Only the main playlist's count is checked, so with listStat "favorite" a
-        /// favourites row must be selected.
+        /// player tab. Only the active list's count is checked, so a row of it must be selected.
         /// </summary>
         public void Track()
         {
-            if (GPlaylist.Items.Count != 0)
+            if ((listStat == "favorite" ? GFavorite : GPlaylist).Items.Count != 0)
             {
                 if (listStat == "favorite")
                 {
@@ -704,8 +703,8 @@ namespace ValreTor.WPF
 
         /// <summary>
         /// Picks the station for the current hour from radio.xml, which needs one entry per hour, 0
-        /// to 23. A url of "_blank" plays a random playlist track instead, which needs a non-empty
-        /// collection.
+        /// to 23. A url of "_blank" plays a random playlist track instead; with an empty collection
+        /// there is none to open.
         /// </summary>
         public void Radio()
         {
@@ -722,7 +721,7 @@ namespace ValreTor.WPF
             }
             else
             {
-                fRadio = collection[rand.Next(collection.Count)].song;
+                fRadio = collection.ElementAtOrDefault(rand.Next(collection.Count))?.song;
                 LRadioStation.Text = nodes[nRadio].Attributes["title"].Value + " (" + nodes[nRadio].Attributes["genre"].Value + ")";
                 stRadio = "local";
                 rPlay = "stop";
@@ -847,8 +846,8 @@ namespace ValreTor.WPF
         }
 
         /// <summary>
-        /// Previous track in the active list, wrapping from the first row to the last. Only one
-        /// grid keeps a selection.
+        /// Previous track in the active list, wrapping from the first row to the last, and from no
+        /// row when the current track has left the list. Only one grid keeps a selection.
         /// </summary>
         private void BPrew_Click(object sender, RoutedEventArgs e)
         {
@@ -868,7 +867,7 @@ namespace ValreTor.WPF
                         break;
                     }
                 }
-                if (GFavorite.SelectedIndex == 0)
+                if (GFavorite.SelectedIndex <= 0)
                 {
                     GFavorite.SelectedIndex = GFavorite.Items.Count - 1;
                     GPlaylist.SelectedIndex = -1;
@@ -890,7 +889,7 @@ namespace ValreTor.WPF
                         break;
                     }
                 }
-                if (GPlaylist.SelectedIndex == 0)
+                if (GPlaylist.SelectedIndex <= 0)
                 {
                     GPlaylist.SelectedIndex = GPlaylist.Items.Count - 1;
                     GFavorite.SelectedIndex = -1;
