@@ -9,21 +9,12 @@ namespace ValreTor.WPF
     using System.Threading;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Controls.Primitives;
     using System.Windows.Input;
-    using System.Windows.Media;
     using System.Windows.Media.Imaging;
-    using System.Windows.Media.Media3D;
-    using Hardcodet.Wpf.TaskbarNotification;
     using Tulpep.NotificationWindow;
     using Un4seen.Bass;
-    using System.Windows.Interop;
-    using System.Runtime.CompilerServices;
-    using System.Windows.Markup;
     using System.Windows.Threading;
     using System.Xml;
-    using ValreTor.WPF.Properties;
-    using System.Diagnostics.CodeAnalysis;
     using Image = System.Windows.Controls.Image;
     using Size = System.Drawing.Size;
 
@@ -432,7 +423,7 @@ namespace ValreTor.WPF
                 {
                     ITImg.Source = new BitmapImage(new Uri(tImg));
                 }
-                catch (Exception ex)
+                catch
                 {
                     ITImg.Source = new BitmapImage(new Uri("pack://application:,,,/ValreTor.WPF;component/Images/Logo.png"));
                 }
@@ -463,7 +454,7 @@ namespace ValreTor.WPF
             catch
             {
                 XmlElement elements = XMLfav.CreateElement("favorite");
-                elements.SetAttribute("version", ("1.2.5.4"));
+                elements.SetAttribute("version", "1.2.5.4");
                 XMLfav.AppendChild(elements);
             }
             XMLupg = new XmlDocument();
@@ -524,7 +515,7 @@ namespace ValreTor.WPF
             catch
             {
                 XmlElement elements = XMLFav.CreateElement("favorite");
-                elements.SetAttribute("version", ("1.2.5.4"));
+                elements.SetAttribute("version", "1.2.5.4");
                 XMLFav.AppendChild(elements);
             }
             XmlNodeList nodesF = XMLFav.DocumentElement.ChildNodes;
@@ -536,7 +527,7 @@ namespace ValreTor.WPF
                 // are.
                 XMLPlistN.Load("https://valretor.example/ksres/playlist.xml");
             }
-            catch (Exception e)
+            catch
             {
                 loaded = false;
             }
@@ -549,7 +540,7 @@ namespace ValreTor.WPF
                 // Playlist_Update, BFavAdd_Click and the grid handlers index both files by the
                 // same position.
                 XmlElement item1 = XMLFavn.CreateElement("favorite");
-                item1.SetAttribute("version", ("1.2.5.4"));
+                item1.SetAttribute("version", "1.2.5.4");
                 XMLFavn.AppendChild(item1);
                 if (nodesPn.Count != 0)
                 {
@@ -603,8 +594,7 @@ namespace ValreTor.WPF
                             // track, date and src; the second carries artist, link, img and genre.
                             popup.ContentText = "Новый трек на valretor.example: " + nodesPn.Item(n).ChildNodes[0].Attributes["track"].Value;
                             string link = nodesPn.Item(n).ChildNodes[1].Attributes["link"].Value;
-                            if (popup != null)
-                                popup.Click += (sender, e) => OpenLink(link); //при нажатии на уведомление будет открываться адрес по ссылке//
+                            popup.Click += (sender, e) => OpenLink(link); //при нажатии на уведомление будет открываться адрес по ссылке//
                             // The popup is shown through the dispatcher because this method runs
                             // on a worker thread.
                             Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -625,14 +615,14 @@ namespace ValreTor.WPF
             {
                 XMLPlistN.Load("https://valretor.example/ksres/radio.xml");
                 XMLPlistN.Save("Data/radio.xml");
-            } catch (Exception e)
+            } catch
             {
             }
             try { 
                 XMLPlistN.Load("https://valretor.example/ksres/ads.xml");
                 XMLPlistN.Save("Data/ads.xml");
             }
-            catch (Exception e)
+            catch
             {
             }
             Playlist_Update();
@@ -760,7 +750,7 @@ namespace ValreTor.WPF
                         Bass.BASS_ChannelSetAttribute(stream, BASSAttribute.BASS_ATTRIB_VOL, Convert.ToSingle(TVolume.Value));
                         break;
                     case "play":
-                        IRadio.Source = new BitmapImage(new Uri("pack://application:,,,/ValreTor.WPF;component/Images/LogoPlay1.png")); ;
+                        IRadio.Source = new BitmapImage(new Uri("pack://application:,,,/ValreTor.WPF;component/Images/LogoPlay1.png"));
                         playStat = "radio";
                         rPlay = "pause";
                         Bass.BASS_ChannelSetAttribute(stream, BASSAttribute.BASS_ATTRIB_VOL, 0);
@@ -1223,7 +1213,7 @@ namespace ValreTor.WPF
             XmlDocument XMLads = new XmlDocument();
             XMLads.Load("Data/ads.xml");
             XmlNodeList nodes = XMLads.DocumentElement.ChildNodes;
-            OpenLink((string)nodes[DateTime.Now.Hour].Attributes["url"].Value);
+            OpenLink(nodes[DateTime.Now.Hour].Attributes["url"].Value);
         }
 
         private void BService_Click(object sender, RoutedEventArgs e)
