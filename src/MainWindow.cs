@@ -54,10 +54,9 @@ namespace ValreTor.WPF
 
             // The download runs on a low-priority thread so the window opens without waiting for
             // the network. It marshals its own popups and grid refresh to the dispatcher.
-            ThreadStart threadStart1 = Update_XML;
-            var thread1 = new Thread(threadStart1);
-            thread1.Priority = ThreadPriority.Lowest;
-            thread1.Start();
+            var thread = new Thread(Update_XML);
+            thread.Priority = ThreadPriority.Lowest;
+            thread.Start();
             // Upgrade runs here on the UI thread, so its Dispatcher.Invoke executes inline.
             Upgrade();
 
@@ -177,11 +176,9 @@ namespace ValreTor.WPF
             nRadio = DateTime.Now.Hour;
             timerR.Start();
             timerA.Start();
-            object o = new object();
-            EventArgs e9 = new EventArgs();
             // Runs the 10-second handler once now, so the label and ad are filled before the first
             // tick.
-            TimerO_event(o, e9);
+            TimerO_event(this, EventArgs.Empty);
             // Track needs a selected item whenever the playlist is non-empty.
             GPlaylist.SelectedIndex = 0;
             Track();
@@ -211,10 +208,9 @@ namespace ValreTor.WPF
         /// </summary>
         public void TimerA_event(object sender, EventArgs e)
         {
-            ThreadStart threadStart1 = Update_XML;
-            var thread1 = new Thread(threadStart1);
-            thread1.Priority = ThreadPriority.Lowest;
-            thread1.Start();
+            var thread = new Thread(Update_XML);
+            thread.Priority = ThreadPriority.Lowest;
+            thread.Start();
             Upgrade();
         }
 
@@ -289,20 +285,18 @@ namespace ValreTor.WPF
             {
                 Bass.BASS_ChannelStop(stream);
                 Bass.BASS_StreamFree(stream);
-                RoutedEventArgs n = new RoutedEventArgs();
                 // rPlay must be "stop" before BRadio_Click. Then it calls Radio() and opens a new
                 // stream instead of pausing or resuming.
                 rPlay = "stop";
-                BRadio_Click(sender, n);
+                BRadio_Click(sender, new RoutedEventArgs());
             }
             // On a new hour, Radio() reads that hour's entry of radio.xml and resets nRadio.
             if ((DateTime.Now.Hour != nRadio) && (playStat == "radio") && (rPlay == "play"))
             {
                 Bass.BASS_ChannelStop(stream);
                 Bass.BASS_StreamFree(stream);
-                RoutedEventArgs n = new RoutedEventArgs();
                 rPlay = "stop";
-                BRadio_Click(sender, n);
+                BRadio_Click(sender, new RoutedEventArgs());
             }
             // The condition holds for the whole of second 53, so several 30 ms ticks reach the
             // play call. The jingle is skipped before 22:00 and 23:00.
@@ -367,8 +361,7 @@ namespace ValreTor.WPF
                 STrack.Value = 0;
                 Bass.BASS_ChannelStop(stream);
                 Bass.BASS_StreamFree(stream);
-                RoutedEventArgs n = new RoutedEventArgs();
-                BNext_Click(sender, n);
+                BNext_Click(sender, new RoutedEventArgs());
             }
         }
 
@@ -941,8 +934,7 @@ namespace ValreTor.WPF
                             STrack.Maximum = Bass.BASS_ChannelGetLength(stream, BASSMode.BASS_POS_BYTES);
                             STrack.Tag = "0";
                             int tSecs = (int)Bass.BASS_ChannelBytes2Seconds(stream, Convert.ToInt64(STrack.Maximum));
-                            int m;
-                            LPlayerDur.Text = string.Format("{0:00}:{1:00}:{2:00}", Math.DivRem(tSecs, 3600, out int tmp), Math.DivRem(tmp, 60, out m), m);
+                            LPlayerDur.Text = string.Format("{0:00}:{1:00}:{2:00}", Math.DivRem(tSecs, 3600, out int m), Math.DivRem(m, 60, out int n), n);
                             Bass.BASS_ChannelSetAttribute(stream, BASSAttribute.BASS_ATTRIB_VOL, Convert.ToSingle(TVolume.Value));
                         }
                         else if (skipped + 1 < (listStat == "favorite" ? GFavorite.Items.Count : GPlaylist.Items.Count))
