@@ -30,13 +30,13 @@ namespace ValreTor.WPF
         /// or "local"; listStat is "favorite" or anything else for the main playlist. tFav holds an
         /// image path that doubles as the favourite flag.
         /// </summary>
-        public string fName, fRadio, tText1, tText2, tText3, tImg, tLink, tFav, playStat, listStat, stRadio, rPlay, notLink;
+        public string fName, fRadio, tTrack, tArtist, tDate, tImg, tLink, tFav, playStat, listStat, stRadio, rPlay, notLink;
         /// <summary>
-        /// collection backs the playlist grid and collection1 the favourites grid. Both are created
+        /// collection backs the playlist grid and collectionFav the favourites grid. Both are created
         /// on the first Playlist_Update and afterwards only cleared and refilled, so the grids keep
         /// their ItemsSource.
         /// </summary>
-        public ObservableCollection<Item> collection = null, collection1 = null;
+        public ObservableCollection<Item> collection = null, collectionFav = null;
         private Image imgF;
         private DispatcherTimer timer, timerR, timerO, timerA;
         private Random rand;
@@ -378,9 +378,9 @@ namespace ValreTor.WPF
                     Item item = (Item)GFavorite.SelectedItem;
                     id = item.id;
                     fName = item.song;
-                    tText1 = item.track;
-                    tText2 = item.artist;
-                    tText3 = item.date;
+                    tTrack = item.track;
+                    tArtist = item.artist;
+                    tDate = item.date;
                     tImg = item.img;
                     tLink = item.link;
                     tFav = item.favorite;
@@ -390,9 +390,9 @@ namespace ValreTor.WPF
                     Item item = (Item)GPlaylist.SelectedItem;
                     id = item.id;
                     fName = item.song;
-                    tText1 = item.track;
-                    tText2 = item.artist;
-                    tText3 = item.date;
+                    tTrack = item.track;
+                    tArtist = item.artist;
+                    tDate = item.date;
                     tImg = item.img;
                     tLink = item.link;
                     tFav = item.favorite;
@@ -408,9 +408,9 @@ namespace ValreTor.WPF
                     imgF = (Image)this.FindResource("fIAdd2");
                 }
                 IFavAdd.Source = imgF.Source;
-                LTrack1.Text = tText1;
-                LTrack2.Text = tText2;
-                LTrack3.Text = tText3;
+                LTrack1.Text = tTrack;
+                LTrack2.Text = tArtist;
+                LTrack3.Text = tDate;
                 // An invalid or unreachable cover address falls back to the bundled logo.
                 try
                 {
@@ -532,16 +532,16 @@ namespace ValreTor.WPF
                 // same id. Its children therefore line up index for index with playlist.xml.
                 // Playlist_Update, BFavAdd_Click and the grid handlers index both files by the
                 // same position.
-                XmlElement item1 = XMLFavn.CreateElement("favorite");
-                item1.SetAttribute("version", "1.2.5.4");
-                XMLFavn.AppendChild(item1);
+                XmlElement root = XMLFavn.CreateElement("favorite");
+                root.SetAttribute("version", "1.2.5.4");
+                XMLFavn.AppendChild(root);
                 if (nodesPn.Count != 0)
                 {
                     // Walking backwards and prepending keeps the downloaded order. For ids 5, 7, 9
                     // the loop handles 9, 7, 5, and the result reads 5, 7, 9.
                     for (int n = (nodesPn.Count - 1); n >= 0; n--)
                     {
-                        int ispKol = 0;
+                        int matches = 0;
                         XmlElement item = XMLFavn.CreateElement("item");
                         item.SetAttribute("id", nodesPn[n].Attributes["id"].Value);
                         item.SetAttribute("fav", "false");
@@ -558,20 +558,20 @@ namespace ValreTor.WPF
                                 break;
                             }
                         }
-                        item1.PrependChild(item);
+                        root.PrependChild(item);
                         for (int m = (nodesP.Count - 1); m >= 0; m--)
                         {
                             // Ids are compared as integers here but as strings above, so "07" and
                             // "7" match only in this check.
                             if (Convert.ToInt32(nodesPn[n].Attributes["id"].Value) == Convert.ToInt32(nodesP[m].Attributes["id"].Value))
                             {
-                                ispKol += 1;
+                                matches += 1;
                                 break;
                             }
                         }
                         // Every id absent from the previous local playlist gets its own popup.
                         // With no local playlist, every track is announced.
-                        if (ispKol == 0)
+                        if (matches == 0)
                         {
                             // A popup and link of its own: the popup field and notLink belong to
                             // Upgrade, which runs on the UI thread meanwhile.
@@ -659,14 +659,14 @@ namespace ValreTor.WPF
                 if (collection == null)
                 {
                     collection = new ObservableCollection<Item>();
-                    collection1 = new ObservableCollection<Item>();
+                    collectionFav = new ObservableCollection<Item>();
                     GPlaylist.ItemsSource = collection;
-                    GFavorite.ItemsSource = collection1;
+                    GFavorite.ItemsSource = collectionFav;
                 }
                 else
                 {
                     collection.Clear();
-                    collection1.Clear();
+                    collectionFav.Clear();
                 }
                 for (int n = 0; n < nodeP.Count; n++)
                 {
@@ -675,7 +675,7 @@ namespace ValreTor.WPF
                     if (nodeF.Item(n)?.Attributes["fav"].Value == "true")
                     {
                         favImg = "Images/Favorite3.png";
-                        collection1.Add(new Item { id = Convert.ToInt32(nodeP.Item(n).Attributes["id"].Value), track = nodeP.Item(n).ChildNodes[0].Attributes["track"].Value, artist = nodeP.Item(n).ChildNodes[1].Attributes["artist"].Value, date = nodeP.Item(n).ChildNodes[0].Attributes["date"].Value, favorite = favImg, song = nodeP.Item(n).ChildNodes[0].Attributes["src"].Value, link = nodeP.Item(n).ChildNodes[1].Attributes["link"].Value, img = nodeP.Item(n).ChildNodes[1].Attributes["img"].Value, album = nodeP.Item(n).ChildNodes[1].Attributes["genre"].Value });
+                        collectionFav.Add(new Item { id = Convert.ToInt32(nodeP.Item(n).Attributes["id"].Value), track = nodeP.Item(n).ChildNodes[0].Attributes["track"].Value, artist = nodeP.Item(n).ChildNodes[1].Attributes["artist"].Value, date = nodeP.Item(n).ChildNodes[0].Attributes["date"].Value, favorite = favImg, song = nodeP.Item(n).ChildNodes[0].Attributes["src"].Value, link = nodeP.Item(n).ChildNodes[1].Attributes["link"].Value, img = nodeP.Item(n).ChildNodes[1].Attributes["img"].Value, album = nodeP.Item(n).ChildNodes[1].Attributes["genre"].Value });
                     }
                     else
                         favImg = "Images/Favorite1.png";
@@ -691,9 +691,9 @@ namespace ValreTor.WPF
         /// </summary>
         public void Radio()
         {
-            XmlDocument XMLPlist = new XmlDocument();
-            XMLPlist.Load("Data/radio.xml");
-            XmlNodeList nodes = XMLPlist.DocumentElement.ChildNodes;
+            XmlDocument XMLRadio = new XmlDocument();
+            XMLRadio.Load("Data/radio.xml");
+            XmlNodeList nodes = XMLRadio.DocumentElement.ChildNodes;
             nRadio = DateTime.Now.Hour;
             if (nodes[nRadio].Attributes["url"].Value != "_blank")
             {
