@@ -32,9 +32,9 @@ namespace ValreTor.WPF
         /// </summary>
         public string fName, fRadio, tTrack, tArtist, tDate, tImg, tLink, tFav, playStat, listStat, stRadio, rPlay, notLink;
         /// <summary>
-        /// collection backs the playlist grid and collectionFav the favourites grid. Both are created
-        /// on the first Playlist_Update and afterwards only cleared and refilled, so the grids keep
-        /// their ItemsSource.
+        /// collection backs the playlist grid and collectionFav the favourites grid. Both are
+        /// created on the first Playlist_Update and afterwards only cleared and refilled, so the
+        /// grids keep their ItemsSource.
         /// </summary>
         public ObservableCollection<Item> collection = null, collectionFav = null;
         private Image imgF;
